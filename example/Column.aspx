@@ -20,7 +20,6 @@
     {
         fieldType = XDocument.Load(Server.MapPath("~/XML/fldtypes_CrossSiteLookup.xml")).Root.Element("FieldType");
         list = new SPSite(Request["Site"]).OpenWeb().Lists[Request["List"]];
-        SPContext.Current.List = list;
         Type.Text = Registration("TypeName");
         FieldName.Visible = Request["Field"] == null;
         editor = (IFieldEditor)LoadControl(Registration("FieldEditorUserControl"));
