@@ -20,7 +20,7 @@
     {
         fieldType = XDocument.Load(Server.MapPath("~/XML/fldtypes_CrossSiteLookup.xml")).Root.Element("FieldType");
         list = new SPSite(Request["Site"]).OpenWeb().Lists[Request["List"]];
-        Type.Text = Registration("TypeName");
+        TypeName.Text = Registration("TypeName");
         FieldName.Visible = Request["Field"] == null;
         editor = (IFieldEditor)LoadControl(Registration("FieldEditorUserControl"));
         Editor.Controls.Add((Control)editor);
@@ -36,7 +36,7 @@
     {
         if (field == null)
         {
-            field = (SPField)Activator.CreateInstance(System.Type.GetType(Registration("FieldTypeClass"), true), list.Fields, Type.Text, FieldName.Text);
+            field = (SPField)Activator.CreateInstance(Type.GetType(Registration("FieldTypeClass"), true), list.Fields, TypeName.Text, FieldName.Text);
             editor.OnSaveChange(field, true);
             list.Fields.Add(field);
         }
@@ -57,7 +57,7 @@
 <body>
   <form id="form1" runat="server">
     <h1><%= Server.HtmlEncode(Request["Field"] ?? "New column") %> on <%= Server.HtmlEncode(Request["List"]) %></h1>
-    <p>Type: <asp:Label ID="Type" runat="server" /> <asp:TextBox ID="FieldName" runat="server" /></p>
+    <p>Type: <asp:Label ID="TypeName" runat="server" /> <asp:TextBox ID="FieldName" runat="server" /></p>
     <asp:PlaceHolder ID="Editor" runat="server" />
     <p><asp:Button ID="Ok" runat="server" Text="OK" OnClick="Ok_Click" /></p>
     <p id="Saved" runat="server"></p>

@@ -87,18 +87,22 @@ namespace CrossSiteLookup.Tests
 
         public string[] Options(string control)
         {
-            Match select = Regex.Match(Html, "<select name=\"[^\"]*\\$" + Regex.Escape(control) + "\".*?</select>", RegexOptions.Singleline);
-            return Regex.Matches(select.Value, "<option[^>]*>([^<]*)</option>").Cast<Match>().Select(o => HttpUtility.HtmlDecode(o.Groups[1].Value)).ToArray();
+            return Regex.Matches(SelectTag(control), "<option[^>]*>([^<]*)</option>").Cast<Match>().Select(o => HttpUtility.HtmlDecode(o.Groups[1].Value)).ToArray();
         }
 
         // The option a browser sends: the one marked selected, else the first.
         public string Selected(string control)
         {
-            Match select = Regex.Match(Html, "<select name=\"[^\"]*\\$?" + Regex.Escape(control) + "\".*?</select>", RegexOptions.Singleline);
-            Match option = Regex.Match(select.Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+            string select = SelectTag(control);
+            Match option = Regex.Match(select, "<option selected=\"selected\" value=\"([^\"]*)\"");
             if (!option.Success)
-                option = Regex.Match(select.Value, "<option[^>]* value=\"([^\"]*)\"");
+                option = Regex.Match(select, "<option[^>]* value=\"([^\"]*)\"");
             return HttpUtility.HtmlDecode(option.Groups[1].Value);
+        }
+
+        private string SelectTag(string control)
+        {
+            return Regex.Match(Html, "<select name=\"[^\"]*\\$?" + Regex.Escape(control) + "\".*?</select>", RegexOptions.Singleline).Value;
         }
 
         public string Value(string control)

@@ -18,21 +18,21 @@ namespace Microsoft.SharePoint
     public class SPField
     {
         private readonly SPFieldCollection fields;
-        private Dictionary<string, object> properties;
+        internal readonly Dictionary<string, object> Properties;
 
         public SPField(SPFieldCollection fields, string fieldName)
         {
             this.fields = fields;
             SPFieldCollection.Schema schema = fields.Find(fieldName);
             InternalName = schema.Name;
-            properties = new Dictionary<string, object>(schema.Properties);
+            Properties = new Dictionary<string, object>(schema.Properties);
         }
 
         public SPField(SPFieldCollection fields, string typeName, string displayName)
         {
             this.fields = fields;
             InternalName = displayName;
-            properties = new Dictionary<string, object>();
+            Properties = new Dictionary<string, object>();
         }
 
         public string InternalName { get; private set; }
@@ -45,12 +45,12 @@ namespace Microsoft.SharePoint
         public object GetCustomProperty(string propertyName)
         {
             object value;
-            return properties.TryGetValue(propertyName, out value) ? value : null;
+            return Properties.TryGetValue(propertyName, out value) ? value : null;
         }
 
         public void SetCustomProperty(string propertyName, object propertyValue)
         {
-            properties[propertyName] = propertyValue;
+            Properties[propertyName] = propertyValue;
         }
 
         public virtual void OnAdded(SPAddFieldOptions op)
@@ -59,17 +59,12 @@ namespace Microsoft.SharePoint
 
         public virtual void Update()
         {
-            fields.Find(InternalName).Properties = new Dictionary<string, object>(properties);
+            fields.Find(InternalName).Properties = new Dictionary<string, object>(Properties);
         }
 
         public virtual BaseFieldControl FieldRenderingControl
         {
             get { return null; }
-        }
-
-        internal Dictionary<string, object> Properties
-        {
-            get { return properties; }
         }
     }
 
