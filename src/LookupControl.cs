@@ -106,12 +106,12 @@ namespace GALREDOR.SharePoint
                 {
                     ddlLookup.Items[0].Selected = false;
                 }
-                ddlLookup.Items.FindByValue(Splitted[0].ToString()).Selected = true;
+                ddlLookup.SelectedIndex = ddlLookup.Items.IndexOf(ddlLookup.Items.FindByValue(Splitted[0].ToString()));
 
                 if(Splitted.Length == 2)
                 {
                     ddlLookup.Items[0].Selected = false;
-                    ddlLookup.Items.FindByValue(Splitted[0].ToString()).Selected = true;
+                    ddlLookup.SelectedIndex = ddlLookup.Items.IndexOf(ddlLookup.Items.FindByValue(Splitted[0].ToString()));
 
                     Connected.Items.Clear();
                     Connected.Items.Add(Splitted[1].ToString());
@@ -121,7 +121,7 @@ namespace GALREDOR.SharePoint
                 if(Splitted.Length == 3)
                 {
                     ddlLookup.Items[0].Selected = false;
-                    ddlLookup.Items.FindByValue(Splitted[0].ToString()).Selected = true;
+                    ddlLookup.SelectedIndex = ddlLookup.Items.IndexOf(ddlLookup.Items.FindByValue(Splitted[0].ToString()));
 
                     Connected.Items.Clear();
                     Connected.Items.Add(Splitted[1].ToString());
@@ -135,7 +135,7 @@ namespace GALREDOR.SharePoint
                 if (Splitted.Length == 4)
                 {
                     ddlLookup.Items[0].Selected = false;
-                    ddlLookup.Items.FindByValue(Splitted[0].ToString()).Selected = true;
+                    ddlLookup.SelectedIndex = ddlLookup.Items.IndexOf(ddlLookup.Items.FindByValue(Splitted[0].ToString()));
 
                     Connected.Items.Clear();
                     Connected.Items.Add(Splitted[1].ToString());
@@ -152,7 +152,7 @@ namespace GALREDOR.SharePoint
                 if (Splitted.Length == 5)
                 {
                     ddlLookup.Items[0].Selected = false;
-                    ddlLookup.Items.FindByValue(Splitted[0].ToString()).Selected = true;
+                    ddlLookup.SelectedIndex = ddlLookup.Items.IndexOf(ddlLookup.Items.FindByValue(Splitted[0].ToString()));
 
                     Connected.Items.Clear();
                     Connected.Items.Add(Splitted[1].ToString());
@@ -215,7 +215,7 @@ namespace GALREDOR.SharePoint
                     {
                         if (((object)item[connecting]).ToString().Equals(ddlLookup.SelectedItem.Value))
                         {
-                            if (!Connected.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected]).ToString())))
+                            if (!Connected.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected]).ToString().Remove(0, ((object)item[connected]).ToString().IndexOf('#') + 1))))
                             {
                                 Connected.Items.Add(((object)item[connected]).ToString().Remove(0, ((object)item[connected]).ToString().IndexOf('#') + 1));
                             }
@@ -384,11 +384,11 @@ namespace GALREDOR.SharePoint
                     object values = item[connected3];
                     if (values != null)
                     {
-                        if (((object)item[connected3]).ToString().Equals(Connected3.SelectedItem.Value) && Connected4.Visible == true)
+                        if (((object)item[connected3]).ToString().Remove(0, ((object)item[connected3]).ToString().IndexOf('#') + 1).Equals(Connected3.SelectedItem.Value) && Connected4.Visible == true)
                         {
                             if ((object)item[connected4]!= null)
                             {
-                                if (!Connected4.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected4]).ToString())))
+                                if (!Connected4.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected4]).ToString().Remove(0, ((object)item[connected4]).ToString().IndexOf('#') + 1))))
                                 {
                                     Connected4.Items.Add(((object)item[connected4]).ToString().Remove(0, ((object)item[connected4]).ToString().IndexOf('#') + 1));
                                 }
@@ -436,11 +436,11 @@ namespace GALREDOR.SharePoint
                     object values = item[connected2];
                     if (values != null)
                     {
-                        if (((object)item[connected2]).ToString().Equals(Connected2.SelectedItem.Value) && Connected3.Visible == true)
+                        if (((object)item[connected2]).ToString().Remove(0, ((object)item[connected2]).ToString().IndexOf('#') + 1).Equals(Connected2.SelectedItem.Value) && Connected3.Visible == true)
                         {
                             if ((object)item[connected3] != null)
                             {
-                                if (!Connected3.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected3]).ToString())))
+                                if (!Connected3.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected3]).ToString().Remove(0, ((object)item[connected3]).ToString().IndexOf('#') + 1))))
                                 {
                                     Connected3.Items.Add(((object)item[connected3]).ToString().Remove(0, ((object)item[connected3]).ToString().IndexOf('#') + 1));
                                 }
@@ -487,11 +487,11 @@ namespace GALREDOR.SharePoint
                     object values = item[connected];
                     if (values != null)
                     {
-                        if (((object)item[connected]).ToString().Equals(Connected.SelectedItem.Value) && Connected2.Visible == true)
+                        if (((object)item[connected]).ToString().Remove(0, ((object)item[connected]).ToString().IndexOf('#') + 1).Equals(Connected.SelectedItem.Value) && Connected2.Visible == true)
                         {
                             if ((object)item[connected2] != null)
                             {
-                                if (!Connected2.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected2]).ToString())))
+                                if (!Connected2.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected2]).ToString().Remove(0, ((object)item[connected2]).ToString().IndexOf('#') + 1))))
                                 {
                                     Connected2.Items.Add(((object)item[connected2]).ToString().Remove(0, ((object)item[connected2]).ToString().IndexOf('#') + 1));
                                 }

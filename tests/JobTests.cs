@@ -19,7 +19,7 @@ namespace CrossSiteLookup.Tests
                 .Post("ddlColumns1", "ddlColumns1", "Region");
         }
 
-        // A column with two extra levels: Country, Region, City, District.
+        // A column with two extra levels: Country, Region, City, District (the last three are lookup columns, "ID;#Value").
         private static Browser CreateColumn(string list, string name)
         {
             return NewColumn(list)
@@ -57,6 +57,10 @@ namespace CrossSiteLookup.Tests
                 new[] { page.Selected("ddlLists"), page.Selected("ddlColumns"), page.Selected("ddlColumns1"), page.Selected("ddlColumns2"), page.Selected("ddlColumns3") });
             page.Post("ddlColumns2", "ddlColumns2", "District").Post("ddlColumns3", "ddlColumns3", "City").Post("Ok");
             Assert.Contains("DelimitedPropertyValues = " + Geo + "#Places#Country#Region#District#City<", page.Html);
+
+            // A column saved with nothing filled in ("###"): the change page opens and shows why no lists load.
+            new Browser().Open("Column.aspx?" + Sales + "Customers").Post("Ok", "FieldName", "Blank");
+            Assert.Contains("could not be found", new Browser().Open("Column.aspx?" + Sales + "Customers&Field=Blank").Value("txtSiteURL"));
         }
 
         [Fact]
@@ -87,6 +91,11 @@ namespace CrossSiteLookup.Tests
             page.Post("ddlLookup", "ddlLookup", "Italy").Post("Connected", "Connected", "Tuscany")
                 .Post("Connected2", "Connected2", "Siena").Post("Connected3", "Connected3", "Camollia").Post("Save");
             Assert.Contains("Place = Italy;Tuscany;Siena;Camollia<", page.Html);
+
+            // An item saved with nothing picked (";;;") opens with "Select".
+            saved = NewItem("Visits").Post("Save").Html;
+            id = System.Text.RegularExpressions.Regex.Match(saved, "Edit item (\\d+)").Groups[1].Value;
+            Assert.Equal("Select", new Browser().Open("Item.aspx?" + Sales + "Visits&ID=" + id).Selected("ddlLookup"));
         }
 
         [Fact]

@@ -42,7 +42,9 @@ namespace GALREDOR.SharePoint
             {
                 EnsureChildControls();
                 string value = (string)((CrossSiteLookup)field).GetCustomProperty("DelimitedPropertyValues");
-                string[] splitvalue = DetermineVariable(value);
+                string[] splitvalue = DetermineVariable(value ?? string.Empty);
+                if (splitvalue.Length < 4)
+                    return;
                 string siteURL = splitvalue[0];
                 string List1 = splitvalue[1];
                 string Column = splitvalue[2];
@@ -75,11 +77,11 @@ namespace GALREDOR.SharePoint
                     {
                         txtSiteURL.Text = siteURL;
                         btnLoadLists_Click(null, null);
-                        ddlLists.Items.FindByText(List1).Selected = true;
+                        ddlLists.SelectedIndex = ddlLists.Items.IndexOf(ddlLists.Items.FindByText(List1));
                         ddlLists_SelectedIndexChanged(null, null);
-                        ddlColumns.Items.FindByText(Column).Selected = true;
+                        ddlColumns.SelectedIndex = ddlColumns.Items.IndexOf(ddlColumns.Items.FindByText(Column));
                         ddlColumns_SelectedIndexChanged(ddlColumns, null);
-                        ddlColumns1.Items.FindByText(Column1).Selected = true;
+                        ddlColumns1.SelectedIndex = ddlColumns1.Items.IndexOf(ddlColumns1.Items.FindByText(Column1));
 
 
                         ddlColumns1.Visible = true;
@@ -91,13 +93,13 @@ namespace GALREDOR.SharePoint
                     {
                         txtSiteURL.Text = siteURL;
                         btnLoadLists_Click(null, null);
-                        ddlLists.Items.FindByText(List1).Selected = true;
+                        ddlLists.SelectedIndex = ddlLists.Items.IndexOf(ddlLists.Items.FindByText(List1));
                         ddlLists_SelectedIndexChanged(null, null);
-                        ddlColumns.Items.FindByText(Column).Selected = true;
+                        ddlColumns.SelectedIndex = ddlColumns.Items.IndexOf(ddlColumns.Items.FindByText(Column));
                         ddlColumns_SelectedIndexChanged(ddlColumns, null);
-                        ddlColumns1.Items.FindByText(Column1).Selected = true;
+                        ddlColumns1.SelectedIndex = ddlColumns1.Items.IndexOf(ddlColumns1.Items.FindByText(Column1));
                         ddlColumns1_SelectedIndexChanged(ddlColumns1, null);
-                        ddlColumns2.Items.FindByText(Column2).Selected = true;
+                        ddlColumns2.SelectedIndex = ddlColumns2.Items.IndexOf(ddlColumns2.Items.FindByText(Column2));
                         ddlColumns1.Visible = true;
                         ddlColumns2.Visible = true;
                     }
@@ -105,15 +107,15 @@ namespace GALREDOR.SharePoint
                     {
                         txtSiteURL.Text = siteURL;
                         btnLoadLists_Click(null, null);
-                        ddlLists.Items.FindByText(List1).Selected = true;
+                        ddlLists.SelectedIndex = ddlLists.Items.IndexOf(ddlLists.Items.FindByText(List1));
                         ddlLists_SelectedIndexChanged(null, null);
-                        ddlColumns.Items.FindByText(Column).Selected = true;
+                        ddlColumns.SelectedIndex = ddlColumns.Items.IndexOf(ddlColumns.Items.FindByText(Column));
                         ddlColumns_SelectedIndexChanged(ddlColumns, null);
-                        ddlColumns1.Items.FindByText(Column1).Selected = true;
+                        ddlColumns1.SelectedIndex = ddlColumns1.Items.IndexOf(ddlColumns1.Items.FindByText(Column1));
                         ddlColumns1_SelectedIndexChanged(ddlColumns1, null);
-                        ddlColumns2.Items.FindByText(Column2).Selected = true;
+                        ddlColumns2.SelectedIndex = ddlColumns2.Items.IndexOf(ddlColumns2.Items.FindByText(Column2));
                         ddlColumns2_SelectedIndexChanged(ddlColumns2, null);
-                        ddlColumns3.Items.FindByText(Column3).Selected = true;
+                        ddlColumns3.SelectedIndex = ddlColumns3.Items.IndexOf(ddlColumns3.Items.FindByText(Column3));
 
                         ddlColumns1.Visible = true;
                         ddlColumns2.Visible = true;
@@ -123,17 +125,17 @@ namespace GALREDOR.SharePoint
                     {
                         txtSiteURL.Text = siteURL;
                         btnLoadLists_Click(null, null);
-                        ddlLists.Items.FindByText(List1).Selected = true;
+                        ddlLists.SelectedIndex = ddlLists.Items.IndexOf(ddlLists.Items.FindByText(List1));
                         ddlLists_SelectedIndexChanged(null, null);
-                        ddlColumns.Items.FindByText(Column).Selected = true;
+                        ddlColumns.SelectedIndex = ddlColumns.Items.IndexOf(ddlColumns.Items.FindByText(Column));
                         ddlColumns_SelectedIndexChanged(ddlColumns, null);
-                        ddlColumns1.Items.FindByText(Column1).Selected = true;
+                        ddlColumns1.SelectedIndex = ddlColumns1.Items.IndexOf(ddlColumns1.Items.FindByText(Column1));
                         ddlColumns1_SelectedIndexChanged(ddlColumns1, null);
-                        ddlColumns2.Items.FindByText(Column2).Selected = true;
+                        ddlColumns2.SelectedIndex = ddlColumns2.Items.IndexOf(ddlColumns2.Items.FindByText(Column2));
                         ddlColumns2_SelectedIndexChanged(ddlColumns2, null);
-                        ddlColumns3.Items.FindByText(Column3).Selected = true;
+                        ddlColumns3.SelectedIndex = ddlColumns3.Items.IndexOf(ddlColumns3.Items.FindByText(Column3));
                         ddlColumns3_SelectedIndexChanged(ddlColumns3, null);
-                        ddlColumns4.Items.FindByText(Column4).Selected = true;
+                        ddlColumns4.SelectedIndex = ddlColumns4.Items.IndexOf(ddlColumns4.Items.FindByText(Column4));
 
 
                         ddlColumns1.Visible = true;
