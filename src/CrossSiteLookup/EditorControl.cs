@@ -31,7 +31,7 @@ namespace GALREDOR.SharePoint
         private string valueColumn = null;
 
 
-        private string[] DetermineVariable(string Text) { var s = Text; return s.Split('#'); }
+        private string[] DetermineVariable(string Text) { return Text.Split('#'); }
 
 
 
@@ -41,7 +41,7 @@ namespace GALREDOR.SharePoint
             if (field is CrossSiteLookup)
             {
                 EnsureChildControls();
-                string value = (string)((CrossSiteLookup)field).GetCustomProperty("DelimitedPropertyValues");
+                string value = (string)field.GetCustomProperty("DelimitedPropertyValues");
                 string[] splitvalue = DetermineVariable(value ?? string.Empty);
                 if (splitvalue.Length < 4)
                     return;
