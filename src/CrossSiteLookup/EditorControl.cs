@@ -161,15 +161,15 @@ namespace GALREDOR.SharePoint
 
             string List1 = ddlLists.SelectedValue;
 
-            string Column2 = ddlColumns.SelectedValue;
+            string Column = ddlColumns.SelectedValue;
 
-            string Column = ddlColumns1.SelectedValue;
+            string Column1 = ddlColumns1.SelectedValue;
 
             string siteURL = txtSiteURL.Text;
 
 
             CrossSiteLookup slf = field as CrossSiteLookup;
-            string value = siteURL + "#" + List1 + "#" + Column2 + "#" + Column;
+            string value = siteURL + "#" + List1 + "#" + Column + "#" + Column1;
 
             value = SetValueWithSharp(ddlColumns2, ddlColumns2.SelectedValue, value);
             value = SetValueWithSharp(ddlColumns3, ddlColumns3.SelectedValue, value);
@@ -211,8 +211,8 @@ namespace GALREDOR.SharePoint
             ddlColumns3.SelectedIndexChanged += new EventHandler(ddlColumns3_SelectedIndexChanged);
             if (!IsPostBack)
             {
-                ddlLists.SelectedValue = valueSiteURL;
-                txtSiteURL.Text = valueList;
+                ddlLists.SelectedValue = valueList;
+                txtSiteURL.Text = valueSiteURL;
                 ddlColumns.SelectedValue = valueColumn;
             }
         }
