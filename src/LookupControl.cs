@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.WebControls;
-using System.Web.UI.WebControls;
 
 namespace GALREDOR.SharePoint
 {
@@ -213,11 +212,11 @@ namespace GALREDOR.SharePoint
                     object values = item[connecting];
                     if (values != null)
                     {
-                        if (((object)item[connecting]).ToString().Equals(ddlLookup.SelectedItem.Value))
+                        if (item[connecting].ToString().Equals(ddlLookup.SelectedItem.Value))
                         {
-                            if (!Connected.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected]).ToString().Remove(0, ((object)item[connected]).ToString().IndexOf('#') + 1))))
+                            if (!Connected.Items.Contains(new System.Web.UI.WebControls.ListItem(item[connected].ToString().Remove(0, item[connected].ToString().IndexOf('#') + 1))))
                             {
-                                Connected.Items.Add(((object)item[connected]).ToString().Remove(0, ((object)item[connected]).ToString().IndexOf('#') + 1));
+                                Connected.Items.Add(item[connected].ToString().Remove(0, item[connected].ToString().IndexOf('#') + 1));
                             }
                         }
                     }
@@ -258,11 +257,11 @@ namespace GALREDOR.SharePoint
                         if (!ddlLookup.Items.Contains(new ListItem(values.ToString())))
                             ddlLookup.Items.Add(values.ToString());
 
-                        if (((object)item[connecting]).ToString().Equals(ddlLookup.SelectedItem.Value))
+                        if (item[connecting].ToString().Equals(ddlLookup.SelectedItem.Value))
                         {
-                            if (!Connected.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected]).ToString())))
+                            if (!Connected.Items.Contains(new System.Web.UI.WebControls.ListItem(item[connected].ToString())))
                             {
-                                Connected.Items.Add(((object)item[connected]).ToString());
+                                Connected.Items.Add(item[connected].ToString());
                             }
                         }
                     }
@@ -384,13 +383,13 @@ namespace GALREDOR.SharePoint
                     object values = item[connected3];
                     if (values != null)
                     {
-                        if (((object)item[connected3]).ToString().Remove(0, ((object)item[connected3]).ToString().IndexOf('#') + 1).Equals(Connected3.SelectedItem.Value) && Connected4.Visible == true)
+                        if (item[connected3].ToString().Remove(0, item[connected3].ToString().IndexOf('#') + 1).Equals(Connected3.SelectedItem.Value) && Connected4.Visible == true)
                         {
-                            if ((object)item[connected4]!= null)
+                            if (item[connected4]!= null)
                             {
-                                if (!Connected4.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected4]).ToString().Remove(0, ((object)item[connected4]).ToString().IndexOf('#') + 1))))
+                                if (!Connected4.Items.Contains(new System.Web.UI.WebControls.ListItem(item[connected4].ToString().Remove(0, item[connected4].ToString().IndexOf('#') + 1))))
                                 {
-                                    Connected4.Items.Add(((object)item[connected4]).ToString().Remove(0, ((object)item[connected4]).ToString().IndexOf('#') + 1));
+                                    Connected4.Items.Add(item[connected4].ToString().Remove(0, item[connected4].ToString().IndexOf('#') + 1));
                                 }
                             }
                         }
@@ -436,13 +435,13 @@ namespace GALREDOR.SharePoint
                     object values = item[connected2];
                     if (values != null)
                     {
-                        if (((object)item[connected2]).ToString().Remove(0, ((object)item[connected2]).ToString().IndexOf('#') + 1).Equals(Connected2.SelectedItem.Value) && Connected3.Visible == true)
+                        if (item[connected2].ToString().Remove(0, item[connected2].ToString().IndexOf('#') + 1).Equals(Connected2.SelectedItem.Value) && Connected3.Visible == true)
                         {
-                            if ((object)item[connected3] != null)
+                            if (item[connected3] != null)
                             {
-                                if (!Connected3.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected3]).ToString().Remove(0, ((object)item[connected3]).ToString().IndexOf('#') + 1))))
+                                if (!Connected3.Items.Contains(new System.Web.UI.WebControls.ListItem(item[connected3].ToString().Remove(0, item[connected3].ToString().IndexOf('#') + 1))))
                                 {
-                                    Connected3.Items.Add(((object)item[connected3]).ToString().Remove(0, ((object)item[connected3]).ToString().IndexOf('#') + 1));
+                                    Connected3.Items.Add(item[connected3].ToString().Remove(0, item[connected3].ToString().IndexOf('#') + 1));
                                 }
                             }
                         }
@@ -487,13 +486,13 @@ namespace GALREDOR.SharePoint
                     object values = item[connected];
                     if (values != null)
                     {
-                        if (((object)item[connected]).ToString().Remove(0, ((object)item[connected]).ToString().IndexOf('#') + 1).Equals(Connected.SelectedItem.Value) && Connected2.Visible == true)
+                        if (item[connected].ToString().Remove(0, item[connected].ToString().IndexOf('#') + 1).Equals(Connected.SelectedItem.Value) && Connected2.Visible == true)
                         {
-                            if ((object)item[connected2] != null)
+                            if (item[connected2] != null)
                             {
-                                if (!Connected2.Items.Contains(new System.Web.UI.WebControls.ListItem(((object)item[connected2]).ToString().Remove(0, ((object)item[connected2]).ToString().IndexOf('#') + 1))))
+                                if (!Connected2.Items.Contains(new System.Web.UI.WebControls.ListItem(item[connected2].ToString().Remove(0, item[connected2].ToString().IndexOf('#') + 1))))
                                 {
-                                    Connected2.Items.Add(((object)item[connected2]).ToString().Remove(0, ((object)item[connected2]).ToString().IndexOf('#') + 1));
+                                    Connected2.Items.Add(item[connected2].ToString().Remove(0, item[connected2].ToString().IndexOf('#') + 1));
                                 }
                             }
                         }
