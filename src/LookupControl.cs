@@ -197,12 +197,12 @@ namespace GALREDOR.SharePoint
                 string field1 = (string)this.Field.GetCustomProperty("DelimitedPropertyValues");
                 string[] splitted = DetermineVariable(field1);
                 string siteUrl = splitted[0];
-                string listGuid = splitted[1];
+                string listTitle = splitted[1];
                 string connecting = splitted[2];
                 string connected = splitted[3];
 
                 SPSite webSite = new SPSite(siteUrl);
-                SPList list = webSite.OpenWeb().Lists[listGuid];
+                SPList list = webSite.OpenWeb().Lists[listTitle];
 
                 
 
@@ -240,12 +240,12 @@ namespace GALREDOR.SharePoint
                 string field1 = (string)this.Field.GetCustomProperty("DelimitedPropertyValues");
                 string[] splitted = DetermineVariable(field1);
                 string siteUrl = splitted[0];
-                string listGuid = splitted[1];
+                string listTitle = splitted[1];
                 string connecting = splitted[2];
                 string connected = splitted[3];
 
                 SPSite webSite = new SPSite(siteUrl);
-                SPList list = webSite.OpenWeb().Lists[listGuid];
+                SPList list = webSite.OpenWeb().Lists[listTitle];
 
                 Connected.Items.Add("Select");
                 ddlLookup.Items.Add("Select");
@@ -364,7 +364,7 @@ namespace GALREDOR.SharePoint
                 string field1 = (string)this.Field.GetCustomProperty("DelimitedPropertyValues");
                 string[] splitted = DetermineVariable(field1);
                 string siteUrl = splitted[0];
-                string listGuid = splitted[1];
+                string listTitle = splitted[1];
                 string connecting = splitted[2];
                 string connected = splitted[3];
                 string connected2 = splitted[4];
@@ -376,7 +376,7 @@ namespace GALREDOR.SharePoint
                 }
        
                 SPSite webSite = new SPSite(siteUrl);
-                SPList list = webSite.OpenWeb().Lists[listGuid];
+                SPList list = webSite.OpenWeb().Lists[listTitle];
 
                 foreach (SPListItem item in list.Items)
                 {
@@ -416,7 +416,7 @@ namespace GALREDOR.SharePoint
                 string field1 = (string)this.Field.GetCustomProperty("DelimitedPropertyValues");
                 string[] splitted = DetermineVariable(field1);
                 string siteUrl = splitted[0];
-                string listGuid = splitted[1];
+                string listTitle = splitted[1];
                 string connecting = splitted[2];
                 string connected = splitted[3];
                 string connected2 = splitted[4];
@@ -427,7 +427,7 @@ namespace GALREDOR.SharePoint
                 }
 
                 SPSite webSite = new SPSite(siteUrl);
-                SPList list = webSite.OpenWeb().Lists[listGuid];
+                SPList list = webSite.OpenWeb().Lists[listTitle];
                 Connected3.Items.Add("Select");
 
                 foreach (SPListItem item in list.Items)
@@ -469,7 +469,7 @@ namespace GALREDOR.SharePoint
                 string field1 = (string)this.Field.GetCustomProperty("DelimitedPropertyValues");
                 string[] splitted = DetermineVariable(field1);
                 string siteUrl = splitted[0];
-                string listGuid = splitted[1];
+                string listTitle = splitted[1];
                 string connecting = splitted[2];
                 string connected = splitted[3];
                 string connected2 = string.Empty;
@@ -478,7 +478,7 @@ namespace GALREDOR.SharePoint
                     connected2 = splitted[4];
                 }
                 SPSite webSite = new SPSite(siteUrl);
-                SPList list = webSite.OpenWeb().Lists[listGuid];
+                SPList list = webSite.OpenWeb().Lists[listTitle];
                 Connected2.Items.Add("Select");
 
                 foreach (SPListItem item in list.Items)
